@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
@@ -37,6 +39,8 @@ internal class GamepadView:Control {
     public void UpdatePad(Pad value){ushort pressed=(ushort)(value.buttons & ~pad.buttons); pad=value;
       foreach(Hit h in hits) if(h.Mask!=0 && (pressed&h.Mask)!=0){Choose(h.Name); break;} Invalidate();}
     void Choose(string n){selection=n; if(Selected!=null)Selected(n); Invalidate();}
+    // Without this, Windows Forms takes Left and Right for moving focus and OnKeyDown never sees them.
+    protected override bool IsInputKey(Keys k){return k==Keys.Left||k==Keys.Right||base.IsInputKey(k);}
     public static string Description(string name){switch(name){
     case "Left stick": return "Analog X / Y travel. Click stick: L3.";
     case "Right stick": return "Analog X / Y travel. Click stick: R3.";
@@ -133,4 +137,27 @@ internal static class TargetingFrame {
             g.DrawLine(bracket, rect.Right, rect.Bottom, rect.Right - c, rect.Bottom); g.DrawLine(bracket, rect.Right, rect.Bottom, rect.Right, rect.Bottom - c);
         }
     }; }
+}
+internal class ControllerSetup:Form {
+    [DllImport("xinput1_4.dll")] static extern int XInputGetState(int index,out State state);
+    internal readonly GamepadView view=new GamepadView{Dock=DockStyle.Fill};
+    internal readonly Label info=new Label{Dock=DockStyle.Fill,TextAlign=ContentAlignment.MiddleLeft};
+    internal readonly NumericUpDown deadzone=new NumericUpDown{Dock=DockStyle.Right,Width=60,Maximum=.9m,Increment=.01m,DecimalPlaces=2};
+    // settings.json is the bridge's, in the mod folder one up from this exe. 0.24 is XInput's left-stick deadzone, 7849 of 32768.
+    readonly string settingsPath=Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"..","settings.json"); readonly Dictionary<string,object> settings; uint packet;
+    public ControllerSetup(){Text="Flight Control";ClientSize=new Size(760,500);BackColor=Color.Black;ForeColor=Color.FromArgb(247,219,49);
+      JavaScriptSerializer json=new JavaScriptSerializer();
+      settings=File.Exists(settingsPath)?json.Deserialize<Dictionary<string,object>>(File.ReadAllText(settingsPath)):new Dictionary<string,object>{{"Deadzone",.24m}};
+      deadzone.Value=Convert.ToDecimal(settings["Deadzone"]); view.Deadzone=(float)deadzone.Value;
+      deadzone.ValueChanged+=delegate{view.Deadzone=(float)deadzone.Value;view.Invalidate();settings["Deadzone"]=deadzone.Value;File.WriteAllText(settingsPath,json.Serialize(settings));};
+      view.Selected+=n=>info.Text=n+": "+GamepadView.Description(n); TargetingFrame.Apply(view);
+      Panel bar=new Panel{Dock=DockStyle.Bottom,Height=30}; bar.Controls.AddRange(new Control[]{info,new Label{Text="Deadzone",Dock=DockStyle.Right,Width=70,TextAlign=ContentAlignment.MiddleRight},deadzone});
+      Controls.AddRange(new Control[]{view,bar,new TargetingTitle{Dock=DockStyle.Top,Height=86}});
+      Timer poll=new Timer{Interval=20}; poll.Tick+=delegate{Poll();}; poll.Start();}
+    // A result of 0 means connected. The packet number changes only when the pad does.
+    internal void Poll(){State s; bool connected=XInputGetState(0,out s)==0;
+      if(connected!=view.Connected){view.Connected=connected;view.Invalidate();}
+      if(s.packet!=packet){packet=s.packet;view.UpdatePad(s.pad);}}
+    [STAThread]
+    private static void Main(){Application.EnableVisualStyles();Application.Run(new ControllerSetup());}
 }
