@@ -87,9 +87,9 @@ internal sealed class TargetingTitle : Control {
     readonly Image logo;
     public TargetingTitle() { SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
         BackColor = Color.Black;
-        string logoPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "FlightControl.png");
+        string logoPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets", "FlightControl.png");
         // If the file is missing, logo stays null and the paint skips it.
-        if (System.IO.File.Exists(logoPath)) logo = Image.FromFile(logoPath);
+        if (File.Exists(logoPath)) logo = Image.FromFile(logoPath);
     }
     protected override void Dispose(bool disposing) { if (disposing && logo != null) logo.Dispose(); base.Dispose(disposing); }
     protected override void OnPaint(PaintEventArgs e) {
