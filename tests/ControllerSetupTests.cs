@@ -13,8 +13,8 @@ public class ControllerSetupTests
         internal string Last;
         internal View() { Selected += n => Last = n; }
         internal void Key(Keys key) { Assert.True(IsInputKey(key)); OnKeyDown(new KeyEventArgs(key)); }
-        internal void Click(int x, int y) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
-        internal void Paint(int width, int height)
+        internal void ClickAt(int x, int y) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+        internal void PaintAt(int width, int height)
         {
             Size = new Size(width, height);
             using (Bitmap bitmap = new Bitmap(width, height)) using (Graphics g = Graphics.FromImage(bitmap)) OnPaint(new PaintEventArgs(g, ClientRectangle));
@@ -50,8 +50,8 @@ public class ControllerSetupTests
     public void ClickMapsThroughTheLastPaintsScaleAndOffsets()
     {
         View view = new View();
-        view.Paint(1500, 700); // scale 2, offsets 150 and 0: A's centre 464,198 lands at 1078,396
-        view.Click(1078, 396);
+        view.PaintAt(1500, 700); // scale 2, offsets 150 and 0: A's centre 464,198 lands at 1078,396
+        view.ClickAt(1078, 396);
         Assert.Equal("A", view.Last);
     }
 
